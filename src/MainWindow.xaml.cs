@@ -41,7 +41,7 @@ public partial class MainWindow : Window
         // changed there.
         _scheduler = new EventSchedulerService(
             getEvents: () => _events.ToList(),
-            onNotify: (match, isStart) =>
+            triggerAlert: (match, isStart) =>
             {
                 Dispatcher.Invoke(() =>
                 {
@@ -51,7 +51,7 @@ public partial class MainWindow : Window
                     SaveEvents();
                 });
             },
-            onRemove: (match) =>
+            removeEvent: (match) =>
             {
                 Dispatcher.Invoke(() =>
                 {
