@@ -297,7 +297,8 @@ public partial class MainWindow : Window
     private void Notify(MatchEvent match, bool isStart)
     {
         // The whistle plays only at kick-off. Pre-alerts show just the notification.
-        if (isStart)
+        // It also needs "Play kickoff sound" on in the settings.
+        if (isStart && SettingsService.Current.PlaySound)
         {
             SoundService.PlayKickoffWhistle();
         }
