@@ -210,6 +210,7 @@ public partial class MainWindow : Window
         if (_eventBeingEdited == null) return;
         
         _eventBeingEdited.Title = TitleTextBox.Text.Trim();
+        _eventBeingEdited.Sport = (SportComboBox.SelectedItem as System.Windows.Controls.ComboBoxItem)?.Content?.ToString() ?? _eventBeingEdited.Sport;
         _eventBeingEdited.Strategy = string.IsNullOrWhiteSpace(StrategyTextBox.Text) ? null : StrategyTextBox.Text.Trim();
         _eventBeingEdited.Url = string.IsNullOrWhiteSpace(UrlTextBox.Text) ? null : UrlTextBox.Text.Trim();
         _eventBeingEdited.Platform = PlatformComboBox.Text.Trim();
