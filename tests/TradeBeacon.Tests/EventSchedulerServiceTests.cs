@@ -78,7 +78,7 @@ public class EventSchedulerServiceTests
         SettingsService.Current.PostStartRemindersEnabled = false;
         try
         {
-            RunScheduler(1500, match);
+            RunScheduler(2000, match);
         }
         finally
         {
