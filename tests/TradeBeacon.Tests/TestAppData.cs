@@ -5,8 +5,8 @@ namespace TradeBeacon.Tests;
 internal static class TestAppData
 {
     /// <summary>
-    /// Points ApplicationData (XDG_CONFIG_HOME on Linux) at a temporary folder before any service
-    /// is touched, so no run reads or writes the user's own events.json or settings.json.
+    /// Points ApplicationData at a temporary folder, through XDG_CONFIG_HOME as on these Linux
+    /// machines, before any service is touched, so no run reads or writes the user's own files.
     /// </summary>
     [ModuleInitializer]
     internal static void UseTemporaryFolder()
