@@ -208,6 +208,12 @@ public partial class MainWindow : Window
     private void SaveEditedEvent()
     {
         if (_eventBeingEdited == null) return;
+
+        if (string.IsNullOrWhiteSpace(TitleTextBox.Text) || DatePicker.SelectedDate == null || HourComboBox.SelectedItem == null || MinuteComboBox.SelectedItem == null)
+        {
+            MessageBox.Show("Please enter an event title, date and time.", "Validation", MessageBoxButton.OK, MessageBoxImage.Warning);
+            return;
+        }
         
         _eventBeingEdited.Title = TitleTextBox.Text.Trim();
         _eventBeingEdited.Sport = (SportComboBox.SelectedItem as System.Windows.Controls.ComboBoxItem)?.Content?.ToString() ?? _eventBeingEdited.Sport;

@@ -15,7 +15,8 @@ namespace TradeBeacon.Services
 
         /// <summary>
         /// A missing, unreadable or malformed file, or JSON null, all give an empty list without
-        /// reporting an error.
+        /// reporting an error. An unreadable or malformed file is first copied to events.json.bak,
+        /// so the next save does not lose its events. If that copy fails, its error propagates.
         /// </summary>
         public static List<MatchEvent> LoadEvents()
         {
@@ -25,7 +26,11 @@ namespace TradeBeacon.Services
                 var json = File.ReadAllText(DataPath);
                 return JsonSerializer.Deserialize<List<MatchEvent>>(json) ?? new List<MatchEvent>();
             }
-            catch { return new List<MatchEvent>(); }
+            catch
+            {
+                File.Copy(DataPath, DataPath + ".bak", true);
+                return new List<MatchEvent>();
+            }
         }
 
         public static void SaveEvents(List<MatchEvent> events)

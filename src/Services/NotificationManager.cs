@@ -61,8 +61,8 @@ namespace TradeBeacon.Services
 
         private static void UpdatePositions()
         {
-            double screenHeight = SystemParameters.WorkArea.Height;
-            double screenWidth = SystemParameters.WorkArea.Width;
+            double screenHeight = SystemParameters.WorkArea.Bottom;
+            double screenWidth = SystemParameters.WorkArea.Right;
 
             for (int i = 0; i < ActiveNotifications.Count; i++)
             {

@@ -42,11 +42,13 @@ namespace TradeBeacon.Views
 
         private void TestSoundButton_Click(object sender, RoutedEventArgs e)
         {
-            // This sets the live volume so the test plays at the slider's value before it is
-            // saved.
+            // This sets the live volume only for this play, so the test plays at the slider's value
+            // before it is saved.
+            var savedVolume = SettingsService.Current.KickoffVolume;
             SettingsService.Current.KickoffVolume = VolumeSlider.Value;
             // Without force, a click within one second of the previous play is ignored.
             SoundService.PlayKickoffWhistle(force: false);
+            SettingsService.Current.KickoffVolume = savedVolume;
         }
     }
 }

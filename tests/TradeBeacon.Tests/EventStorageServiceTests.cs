@@ -29,11 +29,13 @@ public class EventStorageServiceTests
     }
 
     [Fact]
-    public void MalformedFile_LoadsAsAnEmptyList()
+    public void MalformedFile_LoadsAsAnEmptyListAndIsKeptAside()
     {
         Directory.CreateDirectory(Path.GetDirectoryName(EventsFile)!);
         File.WriteAllText(EventsFile, "[{ not json");
 
         Assert.Empty(EventStorageService.LoadEvents());
+        EventStorageService.SaveEvents(new List<MatchEvent>());
+        Assert.Equal("[{ not json", File.ReadAllText(EventsFile + ".bak"));
     }
 }
