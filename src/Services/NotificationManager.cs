@@ -61,16 +61,16 @@ namespace TradeBeacon.Services
 
         private static void UpdatePositions()
         {
-            double screenHeight = SystemParameters.WorkArea.Bottom;
-            double screenWidth = SystemParameters.WorkArea.Right;
+            double workAreaBottom = SystemParameters.WorkArea.Bottom;
+            double workAreaRight = SystemParameters.WorkArea.Right;
 
             for (int i = 0; i < ActiveNotifications.Count; i++)
             {
                 var win = ActiveNotifications[i];
-                win.Left = screenWidth - win.Width - Offset;
+                win.Left = workAreaRight - win.Width - Offset;
                 // With height 100 and offset 10, toast 0 sits at 110 above the bottom and toast 1
                 // at 220.
-                win.Top = screenHeight - ((win.Height + Offset) * (i + 1));
+                win.Top = workAreaBottom - ((win.Height + Offset) * (i + 1));
             }
         }
 
